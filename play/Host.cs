@@ -146,7 +146,7 @@ public static class Host
         if (single != null)
         {
             GameManager game = single.GetComponent<GameManager>();
-            text.AppendFormat("shots {0}  paused {1}  game over {2}\n", game.shots, game.isPause, game.IsGameOver);
+            text.AppendFormat("shots {0}  paused {1}  game over {2}  {3}\n", game.shots, game.isPause, game.IsGameOver, Panels());
             Grid(text, "grid", GameObject.FindGameObjectsWithTag("GridBubble"), 0.5f);
             text.AppendFormat("loaded {0}  next {1}\n", Shown("Shooter"), Shown("NextBall"));
         }
@@ -154,7 +154,7 @@ public static class Host
         {
             DualGameManager game = dual.GetComponent<DualGameManager>();
             Sprite picture = GameObject.Find("WinnerLooser").GetComponent<Image>().sprite;
-            text.AppendFormat("paused {0}  game over {1}  WinnerLooser {2}\n", game.isPause, game.IsGameOver, picture == null ? "-" : picture.name);
+            text.AppendFormat("paused {0}  game over {1}  {2}  WinnerLooser {3}\n", game.isPause, game.IsGameOver, Panels(), picture == null ? "-" : picture.name);
             GameObject[] bubbles = GameObject.FindGameObjectsWithTag("GridBubble");
             Grid(text, "player's grid", bubbles.Where(b => !b.GetComponent<BubbleMechanics2>().isCpu).ToArray(), 0.4f);
             Grid(text, "computer's grid", bubbles.Where(b => b.GetComponent<BubbleMechanics2>().isCpu).ToArray(), 0.4f);
@@ -170,6 +170,13 @@ public static class Host
             UnityEngine.Object.FindObjectsOfType<Rigidbody2D>().Count(body => body.velocity.x != 0 || body.velocity.y != 0),
             UnityEngine.Object.FindObjectsOfType<DestroyParticleHandler>().Length);
         return text.ToString();
+    }
+
+    static string Panels()
+    {
+        bool gameOver = GameObject.Find("GameOver").GetComponent<Animator>().GetBool("open");
+        bool pause = GameObject.Find("pausepanel").GetComponent<Animator>().GetBool("Pause");
+        return "(panels: game over " + (gameOver ? "open" : "closed") + ", pause " + (pause ? "open" : "closed") + ")";
     }
 
     static string Shown(string name)
@@ -226,29 +233,30 @@ public static class Host
         return zone;
     }
 
-    static GameObject Ball<T>() where T : MonoBehaviour
+    // The scene's manager, with an AudioSource, a 7-row grid from spawnX and its prefabs: a bubble
+    // that carries TBubble and the destroy effect; and the game-over and pause panels.
+    static T Manager<T, TBubble>(float spawnX, out GameObject ball) where T : MonoBehaviour where TBubble : MonoBehaviour
     {
-        GameObject ball = Engine.Prefab("Ball");
+        ball = Engine.Prefab("Ball");
         ball.AddComponent<SpriteRenderer>();
         ball.AddComponent<CircleCollider2D>().radius = 0.5f;
         ball.AddComponent<Rigidbody2D>();
         ball.AddComponent<AudioSource>();
-        ball.AddComponent<T>();
-        return ball;
-    }
-
-    static GameObject Particle()
-    {
+        ball.AddComponent<TBubble>();
         GameObject particle = Engine.Prefab("Particle");
         particle.AddComponent<ParticleSystemRenderer>();
         particle.AddComponent<DestroyParticleHandler>();
-        return particle;
-    }
-
-    static void Panels()
-    {
+        GameObject managerObject = Place(typeof(T).Name, 0, 0);
+        managerObject.AddComponent<AudioSource>();
+        T manager = managerObject.AddComponent<T>();
+        Engine.SetField(manager, "initialBubbleSpawn", new Vector2(spawnX, 4.784f));
+        Engine.SetField(manager, "sprites", sprites);
+        Engine.SetField(manager, "maxRows", 7);
+        Engine.SetField(manager, "ball", ball);
+        Engine.SetField(manager, "destroyParticleEffect", particle);
         Place("GameOver", 0, 0).AddComponent<Animator>();
         Place("pausepanel", 0, 0).AddComponent<Animator>();
+        return manager;
     }
 
     // Rows 0.85 apart from y 4.784 down; the new-row trigger's top lies just below the third row
@@ -256,16 +264,8 @@ public static class Host
     // the dead zone after about 75 seconds of sinking.
     static void BuildSingle()
     {
-        GameObject ball = Ball<BubbleMechanics>();
-        GameObject managerObject = Place("GameManager", 0, 0);
-        managerObject.AddComponent<AudioSource>();
-        GameManager manager = managerObject.AddComponent<GameManager>();
-        Engine.SetField(manager, "initialBubbleSpawn", new Vector2(-4, 4.784f));
-        Engine.SetField(manager, "sprites", sprites);
-        Engine.SetField(manager, "maxRows", 7);
-        manager.ball = ball;
-        manager.destroyParticleEffect = Particle();
-
+        GameObject ball;
+        Manager<GameManager, BubbleMechanics>(-4, out ball);
         GameObject shooter = Place("Shooter", 0, -6.5f);
         shooter.AddComponent<SpriteRenderer>();
         shooter.AddComponent<AudioSource>();
@@ -277,23 +277,15 @@ public static class Host
 
         Zone("DeadZone", 0, -4.5f, -5, 30).AddComponent<DeadZoneHandler>().currentGameType = DeadZoneHandler.GameType.Single;
         Zone("NewRowTrigger", 0, 0.04f, -8, 12).AddComponent<NewRowTrigger>().currentGameType = NewRowTrigger.GameType.Single;
-        Panels();
     }
 
     // The player's grid on the left, the computer's on the right where its aim (x 0 to 5,
     // y -1.1 to 2.2) meets it; rows 0.68 apart, with a new-row trigger under each grid.
     static void BuildDual()
     {
-        GameObject ball = Ball<BubbleMechanics2>();
-        GameObject managerObject = Place("DualGameManager", 0, 0);
-        managerObject.AddComponent<AudioSource>();
-        DualGameManager manager = managerObject.AddComponent<DualGameManager>();
-        Engine.SetField(manager, "initialBubbleSpawn", new Vector2(-11, 4.784f));
+        GameObject ball;
+        DualGameManager manager = Manager<DualGameManager, BubbleMechanics2>(-11, out ball);
         Engine.SetField(manager, "initialBubbleSpawn2", new Vector2(-0.7f, 4.784f));
-        Engine.SetField(manager, "sprites", sprites);
-        Engine.SetField(manager, "maxRows", 7);
-        manager.ball = ball;
-        manager.destroyParticleEffect = Particle();
         manager.winnerSprite = new Sprite { name = "Winner" };
         manager.looserSprite = new Sprite { name = "Looser" };
 
@@ -306,7 +298,6 @@ public static class Host
         NewRowTrigger cpuRows = Zone("CpuNewRowTrigger", 2.5f, 0.89f, -8, 9).AddComponent<NewRowTrigger>();
         cpuRows.currentGameType = NewRowTrigger.GameType.Dual;
         cpuRows.isCpu = true;
-        Panels();
         Place("WinnerLooser", 0, 0).AddComponent<Image>();
     }
 

@@ -1,6 +1,8 @@
 // Stand-in for the Unity engine, not the engine itself: the frame loop with its 2D physics step,
 // the scene list, and the inspector's field setting, which the host program uses in place of the
 // Unity editor and player. Also Time, Input, Application and the other small engine types.
+// There is no screen: the host gives the pointer in world units, and Camera.main.ScreenToWorldPoint
+// gives it back unchanged.
 using System;
 using System.Collections;
 using System.Collections.Generic;
