@@ -142,17 +142,17 @@ public static class Host
     {
         StringBuilder text = new StringBuilder();
         text.AppendFormat(CultureInfo.InvariantCulture, "== {0} ==  time {1:F2} s\n", Application.loadedLevelName, Time.time);
-        GameObject single = GameObject.Find("GameManager"), dual = GameObject.Find("DualGameManager");
-        if (single != null)
+        MonoBehaviour manager = Manager();
+        if (manager is GameManager)
         {
-            GameManager game = single.GetComponent<GameManager>();
+            GameManager game = (GameManager)manager;
             text.AppendFormat("shots {0}  paused {1}  game over {2}  {3}\n", game.shots, game.isPause, game.IsGameOver, Panels());
             Grid(text, "grid", GameObject.FindGameObjectsWithTag("GridBubble"), 0.5f);
             text.AppendFormat("loaded {0}  next {1}\n", Shown("Shooter"), Shown("NextBall"));
         }
-        else if (dual != null)
+        else if (manager is DualGameManager)
         {
-            DualGameManager game = dual.GetComponent<DualGameManager>();
+            DualGameManager game = (DualGameManager)manager;
             Sprite picture = GameObject.Find("WinnerLooser").GetComponent<Image>().sprite;
             text.AppendFormat("paused {0}  game over {1}  {2}  WinnerLooser {3}\n", game.isPause, game.IsGameOver, Panels(), picture == null ? "-" : picture.name);
             GameObject[] bubbles = GameObject.FindGameObjectsWithTag("GridBubble");
