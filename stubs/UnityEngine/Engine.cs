@@ -59,9 +59,10 @@ namespace UnityEngine
                 Call(behaviour, "Start");
             }
             Step(deltaTime);
+            // An object destroyed earlier in this frame gets no more Updates.
             foreach (MonoBehaviour behaviour in Object.FindObjectsOfType<MonoBehaviour>())
             {
-                if (behaviour.started && !toDestroy.Contains(behaviour.gameObject) && !behaviour.destroyed)
+                if (behaviour.started && !toDestroy.Contains(behaviour.gameObject))
                 {
                     Call(behaviour, "Update");
                 }
