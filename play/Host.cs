@@ -131,7 +131,8 @@ public static class Host
         return index < word.Length && float.TryParse(word[index], NumberStyles.Float, CultureInfo.InvariantCulture, out value);
     }
 
-    static MonoBehaviour Manager()
+    /// <summary>The scene's manager: GameManager or DualGameManager, or null in the main menu.</summary>
+    public static MonoBehaviour Manager()
     {
         GameObject single = GameObject.Find("GameManager"), dual = GameObject.Find("DualGameManager");
         return single != null ? single.GetComponent<GameManager>() : dual != null ? dual.GetComponent<DualGameManager>() : null;

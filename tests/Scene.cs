@@ -40,8 +40,7 @@ static class Scene
 
     public static MonoBehaviour Manager()
     {
-        GameObject single = GameObject.Find("GameManager");
-        return single != null ? single.GetComponent<GameManager>() : GameObject.Find("DualGameManager").GetComponent<DualGameManager>();
+        return Host.Manager();
     }
 
     public static T Get<T>(string name)
