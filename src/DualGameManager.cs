@@ -181,9 +181,9 @@ public class DualGameManager : MonoBehaviour
             bubbleComponent.isCpu = false;
             newBall.tag = "GridBubble";
             bubbleComponent.isStatic = true;
-            int rand = Random.Range(0, 6);
+            int rand = Random.Range(0, 7);
             while (rand < 0 || rand > 6)
-                rand = Random.Range(0, 6);
+                rand = Random.Range(0, 7);
 
 
             bubbleComponent.SetType(rand);
@@ -265,9 +265,9 @@ public class DualGameManager : MonoBehaviour
             bubbleComponent.isCpu = true;
             newBall.tag = "GridBubble";
             bubbleComponent.isStatic = true;
-            int rand = Random.Range(0, 6);
+            int rand = Random.Range(0, 7);
             while (rand < 0 || rand > 6)
-                rand = Random.Range(0, 6);
+                rand = Random.Range(0, 7);
 
 
             bubbleComponent.SetType(rand);
@@ -367,9 +367,9 @@ public class DualGameManager : MonoBehaviour
 
                 }
                 bubbleComponent.isStatic = true;
-                int rand = Random.Range(0, 6); 
+                int rand = Random.Range(0, 7); 
                  while (rand < 0 || rand > 6)
-                        rand = Random.Range(0, 6);
+                        rand = Random.Range(0, 7);
 
                 // The type index and the sprite index are the same number, so a bubble's colour
                 // and type always match.
@@ -476,9 +476,9 @@ public class DualGameManager : MonoBehaviour
 
                 }
                 bubbleComponent.isStatic = true;
-                int rand = Random.Range(0, 6);
+                int rand = Random.Range(0, 7);
                 while (rand < 0 || rand > 6)
-                    rand = Random.Range(0, 6);
+                    rand = Random.Range(0, 7);
 
                 bubbleComponent.SetType(rand);
 

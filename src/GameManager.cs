@@ -164,7 +164,7 @@ public class GameManager : MonoBehaviour
         BubbleMechanics bubbleComponent = newBall.GetComponent<BubbleMechanics>();
         newBall.tag = "GridBubble";
         bubbleComponent.isStatic = true;
-        int rand = Random.Range(0, 6);
+        int rand = Random.Range(0, 7);
         bubbleComponent.SetType(rand);
         newBall.GetComponent<SpriteRenderer>().sprite = sprites[rand];
     }

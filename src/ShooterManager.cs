@@ -22,20 +22,20 @@ public class ShooterManager : MonoBehaviour
     {
         nextBall = GameObject.Find("NextBall");
         gameManager = GameObject.Find("GameManager").GetComponent<GameManager>();
-        // Integer Random.Range excludes its upper bound, so this gives 0 to 5.
-        int randomSprite = Random.Range(0, 6);
+        // Integer Random.Range excludes its upper bound, so this gives 0 to 6.
+        int randomSprite = Random.Range(0, 7);
         while (randomSprite < 0 || randomSprite > 6)
         {
-            randomSprite = Random.Range(0, 6);
+            randomSprite = Random.Range(0, 7);
         }
         nextBallSprite = sprites[randomSprite];
         nextBubbleIndex = randomSprite;
-        // This gives 0 to 7, and a 7 is redrawn from 0 to 5, so the first loaded bubble can be any
+        // This gives 0 to 7, and a 7 is redrawn from 0 to 6, so the first loaded bubble can be any
         // index from 0 to 6.
         randomSprite = Random.Range(0, 8);
         while (randomSprite < 0 || randomSprite > 6)
         {
-            randomSprite = Random.Range(0, 6);
+            randomSprite = Random.Range(0, 7);
         }
         currentBallSprite = sprites[randomSprite];
         currentBubbleIndex = randomSprite;
@@ -103,10 +103,10 @@ public class ShooterManager : MonoBehaviour
             // The current bubble takes the preview before the preview is redrawn. Sprite and index
             // are promoted in the same order, so they stay matched.
             currentBallSprite = nextBallSprite;
-            int randSprite = Random.Range(0, 6);
+            int randSprite = Random.Range(0, 7);
             while (randSprite < 0 || randSprite > 6)
             {
-                randSprite = Random.Range(0, 6);
+                randSprite = Random.Range(0, 7);
             }
             nextBallSprite = sprites[randSprite];
             nextBall.GetComponent<SpriteRenderer>().sprite = nextBallSprite;

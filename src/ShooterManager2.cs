@@ -29,20 +29,20 @@ public class ShooterManager2 : MonoBehaviour
     void Start()
     {
         gameManager = GameObject.Find("DualGameManager").GetComponent<DualGameManager>();
-        // Integer Random.Range excludes its upper bound, so this gives 0 to 5.
-        int randomSprite = Random.Range(0, 6);
+        // Integer Random.Range excludes its upper bound, so this gives 0 to 6.
+        int randomSprite = Random.Range(0, 7);
         while (randomSprite < 0 || randomSprite > 6)
         {
-            randomSprite = Random.Range(0, 6);
+            randomSprite = Random.Range(0, 7);
         }
         nextBallSprite = sprites[randomSprite];
         nextBubbleIndex = randomSprite;
-        // This gives 0 to 7, and a 7 is redrawn from 0 to 5, so the first loaded bubble can be any
+        // This gives 0 to 7, and a 7 is redrawn from 0 to 6, so the first loaded bubble can be any
         // index from 0 to 6.
         randomSprite = Random.Range(0, 8);
         while (randomSprite < 0 || randomSprite > 6)
         {
-            randomSprite = Random.Range(0, 6);
+            randomSprite = Random.Range(0, 7);
         }
         currentBallSprite = sprites[randomSprite];
         currentBubbleIndex = randomSprite;
@@ -146,10 +146,10 @@ public class ShooterManager2 : MonoBehaviour
         // Same promotion order as the single-player shooter: the current bubble takes the preview,
         // then the preview is redrawn, and the index follows the sprite.
         currentBallSprite = nextBallSprite;
-        int randSprite = Random.Range(0, 6);
+        int randSprite = Random.Range(0, 7);
         while (randSprite < 0 || randSprite > 6)
         {
-            randSprite = Random.Range(0, 6);
+            randSprite = Random.Range(0, 7);
         }
         nextBallSprite = sprites[randSprite];
         nextBall.GetComponent<SpriteRenderer>().sprite = nextBallSprite;

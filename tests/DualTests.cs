@@ -35,6 +35,7 @@ public class DualTests
             Assert.Equal(spawnX, top[0].transform.position.x, 3);
             Assert.Equal(0.8f, top[1].transform.position.x - top[0].transform.position.x, 3);
             Assert.Equal(spawnX - 0.4f, side.Min(b => b.transform.position.x), 3);
+            Assert.Equal(7, side.Select(b => Mechanics(b).currentBubbleState).Distinct().Count());
         }
         Assert.False(Scene.Get<Animator>("GameOver").GetBool("open"));
     }

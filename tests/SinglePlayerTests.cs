@@ -44,6 +44,7 @@ public class SinglePlayerTests
         }
         GameObject inner = rows[3].OrderBy(b => b.transform.position.x).ElementAt(4);
         Assert.All(Links(Mechanics(inner)), link => Assert.NotNull(link));
+        Assert.Equal(7, grid.Select(b => Mechanics(b).currentBubbleState).Distinct().Count());
         Assert.InRange(Scene.Shown("Shooter"), 0, 6);
         Assert.InRange(Scene.Shown("NextBall"), 0, 6);
     }
@@ -68,6 +69,8 @@ public class SinglePlayerTests
         Assert.Equal(1, Scene.Get<GameManager>("GameManager").shots);
         Assert.Equal(1, Scene.Get<AudioSource>("Shooter").timesPlayed);
         Assert.Equal(next, Scene.Shown("Shooter"));
+        // Red, the last of the seven, comes up as a preview too.
+        Assert.Contains(6, Enumerable.Range(0, 40).Select(i => { Scene.Do("shoot 3 0"); return Scene.Shown("NextBall"); }).ToArray());
     }
 
     [Fact]
