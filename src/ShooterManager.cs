@@ -54,9 +54,11 @@ public class ShooterManager : MonoBehaviour
         {
             this.GetComponent<AudioSource>().Play();
             gameManager.shots++;
-            // Normalised so launch speed does not depend on how far away the pointer is. A pointer
+            // Flattened to the scene's plane, as the pointer comes at the camera's depth, and
+            // normalised so launch speed does not depend on how far away the pointer is. A pointer
             // exactly on the shooter gives a zero vector and no force.
             Vector3 direction = Camera.main.ScreenToWorldPoint(Input.mousePosition) - this.transform.position;
+            direction.z = 0;
             direction.Normalize();
 
             float angle = Mathf.Atan2(direction.y, direction.x) * Mathf.Rad2Deg;

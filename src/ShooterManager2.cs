@@ -90,12 +90,13 @@ public class ShooterManager2 : MonoBehaviour
     }
 
     /// <summary>
-    /// srcPos is a world point to aim at. Only its direction from the shooter matters, because the
-    /// vector is normalised.
+    /// srcPos is a world point to aim at. Only its direction from the shooter in the scene's plane
+    /// matters, because its depth is dropped and the vector is normalised.
     /// </summary>
     public void Shoot(Vector3 srcPos)
     {
         Vector3 direction = srcPos - this.transform.position;
+        direction.z = 0;
         direction.Normalize();
         Debug.Log(direction);
         float angle = Mathf.Atan2(direction.y, direction.x) * Mathf.Rad2Deg;

@@ -53,6 +53,7 @@ public class DualTests
         Assert.True(Mechanics(shot).isShooted);
         Assert.Equal(Scene.Colours[loaded], Mechanics(shot).currentBubbleState.ToString());
         Assert.Equal(Scene.Angle(new Vector3(1.8f, 8.5f, 0)), Scene.Angle(shot.GetComponent<Rigidbody2D>().velocity), 2);
+        Assert.Equal(110f, Vector2.Distance(shot.GetComponent<Rigidbody2D>().velocity, Vector2.zero), 2);
         Assert.Equal(1, Scene.Get<AudioSource>("PlayerShooter").timesPlayed);
     }
 

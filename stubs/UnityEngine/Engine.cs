@@ -2,7 +2,7 @@
 // the scene list, and the inspector's field setting, which the host program uses in place of the
 // Unity editor and player. Also Time, Input, Application and the other small engine types.
 // There is no screen: the host gives the pointer in world units, and Camera.main.ScreenToWorldPoint
-// gives it back unchanged.
+// gives it back at the camera's depth.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -271,14 +271,17 @@ namespace UnityEngine
         }
     }
 
-    /// <summary>There is no screen: the host gives the pointer in world units, so it comes back unchanged.</summary>
+    /// <summary>
+    /// There is no screen: the host gives the pointer in world units. The camera stands 10 units
+    /// back, as in a 2D scene, so a pointer at depth 0 comes back at the camera's depth.
+    /// </summary>
     public class Camera
     {
         public static readonly Camera main = new Camera();
 
         public Vector3 ScreenToWorldPoint(Vector3 position)
         {
-            return position;
+            return new Vector3(position.x, position.y, position.z - 10);
         }
     }
 
