@@ -201,10 +201,11 @@ public class BubbleMechanics : MonoBehaviour {
                 tm.left = gameObject;
                 if (tm.currentBubbleState == this.currentBubbleState) {
                     tm.sameAdjcent = tm.sameAdjcent.Distinct ().ToList ();
-                    // For pre-placed grid bubbles only the right neighbour itself is added. In
-                    // every other case the neighbour's full group list is copied.
+                    // For pre-placed grid bubbles the right neighbour itself is added as well,
+                    // since it may not have started yet. Its full group list is copied either way.
                     if (isStatic && !isShooted) {
                         sameAdjcent.Add (right);
+                        sameAdjcent.AddRange (tm.sameAdjcent);
                     } else {
                         foreach (GameObject go in tm.sameAdjcent) {
                             sameAdjcent.Add (go);

@@ -276,11 +276,12 @@ public class BubbleMechanics2 : MonoBehaviour
                 if (bm1.currentBubbleState == this.currentBubbleState)
                 {
                     bm1.sameAdjcent = bm1.sameAdjcent.Distinct().ToList();
-                    // For a bubble placed statically, only the right neighbour itself is added,
-                    // not that neighbour's whole group.
+                    // For a bubble placed statically, the right neighbour itself is added as well,
+                    // since it may not have started yet. Its whole group is added either way.
                     if (isStatic && !isShooted)
                     {
                         sameAdjcent.Add(right);
+                        sameAdjcent.AddRange(bm1.sameAdjcent);
                     }
                     else
                     {

@@ -48,6 +48,19 @@ public class RuleTests
         Assert.Equal(left, pair.Count(b => b != null) + (fired == null ? 0 : 1));
     }
 
+    // Laid out right to left, so each bubble's right neighbour has started and holds a group already.
+    [Theory]
+    [InlineData("SinglePlayer", 0, 1)]
+    [InlineData("Dual", -7.8f, 0.8f)]
+    public void TouchingBubblesOfOneColourShareOneGroupWhicheverStartsFirst(string scene, float x, float spacing)
+    {
+        Scene.LoadEmpty(scene);
+        GameObject[] row = new[] { x + spacing, x, x - spacing }.Select(at => Scene.Bubble(at, 3, 0)).ToArray();
+        Scene.Do("wait 0.1");
+
+        Assert.All(row, b => Assert.Equal(3, ((dynamic)((object)b.GetComponent<BubbleMechanics>() ?? b.GetComponent<BubbleMechanics2>())).GetNumberOfBubbles));
+    }
+
     [Fact]
     public void SetTypeMapsNumbersToColoursInTheSpritesOrder()
     {
