@@ -214,9 +214,9 @@ public class BubbleMechanics : MonoBehaviour {
                 }
             }
         }
-        // Every member of the merged group gets the same deduplicated list plus this bubble. The
-        // group stays shared across all members until one is destroyed.
-        sameAdjcent = sameAdjcent.Distinct ().ToList ();
+        // Members destroyed since they joined are dropped. Every remaining member of the merged
+        // group gets the same deduplicated list plus this bubble.
+        sameAdjcent = sameAdjcent.Where (go => go != null).Distinct ().ToList ();
         foreach (GameObject go in sameAdjcent) {
             BubbleMechanics bm = go.GetComponent<BubbleMechanics> ();
             bm.sameAdjcent = sameAdjcent.Distinct ().ToList ();

@@ -293,9 +293,9 @@ public class BubbleMechanics2 : MonoBehaviour
                 }
             }
         }
-        // The merge can bring in the same object from several neighbours, so duplicates are
-        // dropped before the list is shared.
-        sameAdjcent = sameAdjcent.Distinct().ToList();
+        // The merge can bring in the same object from several neighbours, and bubbles destroyed
+        // since they joined, so both are dropped before the list is shared.
+        sameAdjcent = sameAdjcent.Where(go => go != null).Distinct().ToList();
 
         // Every group member gets its own copy of the merged list plus this bubble, so all members
         // agree on the group.
