@@ -14,7 +14,7 @@ public class RuleTests
     {
         Scene.Load(scene);
         GameObject inner = Scene.Grid().OrderBy(b => Vector2.Distance(b.transform.position, new Vector2(x, 3))).First();
-        dynamic bubble = (object)inner.GetComponent<BubbleMechanics>() ?? inner.GetComponent<BubbleMechanics2>();
+        dynamic bubble = Scene.Mechanics(inner);
         GameObject[] neighbours = { bubble.topLeft, bubble.topRight, bubble.left, bubble.right, bubble.bottomLeft, bubble.bottomRight };
         Assert.All(neighbours, n => Assert.NotNull(n));
 
@@ -23,7 +23,7 @@ public class RuleTests
         Assert.Null(bubble.topLeft ?? bubble.topRight ?? bubble.left ?? bubble.right ?? bubble.bottomLeft ?? bubble.bottomRight);
         foreach (GameObject neighbour in neighbours)
         {
-            dynamic other = (object)neighbour.GetComponent<BubbleMechanics>() ?? neighbour.GetComponent<BubbleMechanics2>();
+            dynamic other = Scene.Mechanics(neighbour);
             Assert.DoesNotContain(inner, new GameObject[] { other.topLeft, other.topRight, other.left, other.right, other.bottomLeft, other.bottomRight });
         }
     }
@@ -58,7 +58,7 @@ public class RuleTests
         GameObject[] row = new[] { x + spacing, x, x - spacing }.Select(at => Scene.Bubble(at, 3, 0)).ToArray();
         Scene.Do("wait 0.1");
 
-        Assert.All(row, b => Assert.Equal(3, ((dynamic)((object)b.GetComponent<BubbleMechanics>() ?? b.GetComponent<BubbleMechanics2>())).GetNumberOfBubbles));
+        Assert.All(row, b => Assert.Equal(3, Scene.Mechanics(b).GetNumberOfBubbles));
     }
 
     [Fact]

@@ -59,13 +59,19 @@ static class Scene
         return Array.IndexOf(Colours, Get<SpriteRenderer>(name).sprite.name);
     }
 
+    /// <summary>The bubble's BubbleMechanics, or its BubbleMechanics2 in the dual scene.</summary>
+    public static dynamic Mechanics(GameObject bubble)
+    {
+        return (object)bubble.GetComponent<BubbleMechanics>() ?? bubble.GetComponent<BubbleMechanics2>();
+    }
+
     /// <summary>A grid bubble placed as the managers place theirs, before its Start runs.</summary>
     public static GameObject Bubble(float x, float y, int colour, bool isCpu = false)
     {
         dynamic manager = Manager();
         GameObject bubble = (GameObject)UnityEngine.Object.Instantiate(manager.ball, new Vector3(x, y, 0), Quaternion.Euler(0, 0, 0));
         bubble.tag = "GridBubble";
-        dynamic mechanics = (object)bubble.GetComponent<BubbleMechanics>() ?? bubble.GetComponent<BubbleMechanics2>();
+        dynamic mechanics = Mechanics(bubble);
         mechanics.isStatic = true;
         mechanics.SetType(colour);
         if (mechanics is BubbleMechanics2)
