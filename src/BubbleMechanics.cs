@@ -127,21 +127,20 @@ public class BubbleMechanics : MonoBehaviour {
         float x = Mathf.Sin (45.0F) * rad;
         float y = Mathf.Cos (45.0F) * rad;
 
-        Vector2 bealowLeft = new Vector2 (transform.position.x - (2 * y), transform.position.y + (2 * x));
-        Vector2 bealowRight = new Vector2 (transform.position.x + (2 * y), transform.position.y + (2 * x));
-        Vector2 atopLeft = new Vector2 (transform.position.x - (2 * y), transform.position.y - (2 * x));
-        Vector2 atopRight = new Vector2 (transform.position.x + (2 * y), transform.position.y - (2 * x));
-        Vector2 leftBubble = new Vector2 (transform.position.x - (2 * rad), transform.position.y);
-        Vector2 rightBubble = new Vector2 (transform.position.x + (2 * rad), transform.position.y);
+        Vector2 topLeftSlot = new Vector2 (transform.position.x - (2 * y), transform.position.y + (2 * x));
+        Vector2 topRightSlot = new Vector2 (transform.position.x + (2 * y), transform.position.y + (2 * x));
+        Vector2 bottomLeftSlot = new Vector2 (transform.position.x - (2 * y), transform.position.y - (2 * x));
+        Vector2 bottomRightSlot = new Vector2 (transform.position.x + (2 * y), transform.position.y - (2 * x));
+        Vector2 leftSlot = new Vector2 (transform.position.x - (2 * rad), transform.position.y);
+        Vector2 rightSlot = new Vector2 (transform.position.x + (2 * rad), transform.position.y);
 
         // Candidates are matched by tag, so a fired bubble only joins this search after
         // OnCollisionEnter2D retags it "GridBubble". A bubble counts as a neighbour when it lies
         // within rad of an expected slot centre.
         GameObject[] gridBubbles = GameObject.FindGameObjectsWithTag ("GridBubble");
         for (int i = 0; i < gridBubbles.Length; i++) {
-            // The checks form an else-if chain, so each grid bubble fills at most one slot. A
-            // bubble whose slot is "bealowLeft" (above, since y grows upward) becomes topLeft.
-            if (Vector2.Distance (gridBubbles [i].transform.position, bealowLeft) >= 0f && Vector2.Distance (gridBubbles [i].transform.position, bealowLeft) <= rad) {
+            // The checks form an else-if chain, so each grid bubble fills at most one slot.
+            if (Vector2.Distance (gridBubbles [i].transform.position, topLeftSlot) >= 0f && Vector2.Distance (gridBubbles [i].transform.position, topLeftSlot) <= rad) {
                 topLeft = gridBubbles [i];
                 BubbleMechanics tm = topLeft.GetComponent<BubbleMechanics> ();
                 // Links are kept two-way so that SetAdjacentNull on either side can clear both
@@ -155,7 +154,7 @@ public class BubbleMechanics : MonoBehaviour {
                         sameAdjcent.Add (go);
                     }
                 }
-            } else if (Vector2.Distance (gridBubbles [i].transform.position, bealowRight) >= 0f && Vector2.Distance (gridBubbles [i].transform.position, bealowRight) <= rad) {
+            } else if (Vector2.Distance (gridBubbles [i].transform.position, topRightSlot) >= 0f && Vector2.Distance (gridBubbles [i].transform.position, topRightSlot) <= rad) {
                 topRight = gridBubbles [i];
                 BubbleMechanics tm = topRight.GetComponent<BubbleMechanics> ();
                 tm.bottomLeft = gameObject;
@@ -165,7 +164,7 @@ public class BubbleMechanics : MonoBehaviour {
                         sameAdjcent.Add (go);
                     }
                 }
-            } else if (Vector2.Distance (gridBubbles [i].transform.position, atopLeft) >= 0f && Vector2.Distance (gridBubbles [i].transform.position, atopLeft) <= rad) {
+            } else if (Vector2.Distance (gridBubbles [i].transform.position, bottomLeftSlot) >= 0f && Vector2.Distance (gridBubbles [i].transform.position, bottomLeftSlot) <= rad) {
                 bottomLeft = gridBubbles [i];
                 BubbleMechanics tm = bottomLeft.GetComponent<BubbleMechanics> ();
                 tm.topRight = gameObject;
@@ -175,7 +174,7 @@ public class BubbleMechanics : MonoBehaviour {
                         sameAdjcent.Add (go);
                     }
                 }
-            } else if (Vector2.Distance (gridBubbles [i].transform.position, atopRight) >= 0f && Vector2.Distance (gridBubbles [i].transform.position, atopRight) <= rad) {
+            } else if (Vector2.Distance (gridBubbles [i].transform.position, bottomRightSlot) >= 0f && Vector2.Distance (gridBubbles [i].transform.position, bottomRightSlot) <= rad) {
                 bottomRight = gridBubbles [i];
                 BubbleMechanics tm = bottomRight.GetComponent<BubbleMechanics> ();
                 tm.topLeft = gameObject;
@@ -185,7 +184,7 @@ public class BubbleMechanics : MonoBehaviour {
                         sameAdjcent.Add (go);
                     }
                 }
-            } else if (Vector2.Distance (gridBubbles [i].transform.position, leftBubble) >= 0f && Vector2.Distance (gridBubbles [i].transform.position, leftBubble) <= rad) {
+            } else if (Vector2.Distance (gridBubbles [i].transform.position, leftSlot) >= 0f && Vector2.Distance (gridBubbles [i].transform.position, leftSlot) <= rad) {
                 left = gridBubbles [i];
                 BubbleMechanics tm = left.GetComponent<BubbleMechanics> ();
                 tm.right = gameObject;
@@ -195,7 +194,7 @@ public class BubbleMechanics : MonoBehaviour {
                         sameAdjcent.Add (go);
                     }
                 }
-            } else if (Vector2.Distance (gridBubbles [i].transform.position, rightBubble) >= 0f && Vector2.Distance (gridBubbles [i].transform.position, rightBubble) <= rad) {
+            } else if (Vector2.Distance (gridBubbles [i].transform.position, rightSlot) >= 0f && Vector2.Distance (gridBubbles [i].transform.position, rightSlot) <= rad) {
                 right = gridBubbles [i];
                 BubbleMechanics tm = right.GetComponent<BubbleMechanics> ();
                 tm.left = gameObject;

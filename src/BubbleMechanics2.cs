@@ -163,21 +163,19 @@ public class BubbleMechanics2 : MonoBehaviour
         float d = Mathf.Sin(45) * rad;
         float h = Mathf.Cos(45) * rad;
 
-        Vector2 top1, top2, left1, bottom1, bottom2, right1;
+        Vector2 topLeftSlot, topRightSlot, bottomLeftSlot, bottomRightSlot, rightSlot, leftSlot;
 
-        top1 = new Vector2(this.transform.position.x - 2 * h, this.transform.position.y + 2 * d);
+        topLeftSlot = new Vector2(this.transform.position.x - 2 * h, this.transform.position.y + 2 * d);
 
-        top2 = new Vector2(this.transform.position.x + 2 * h, this.transform.position.y + 2 * d);
+        topRightSlot = new Vector2(this.transform.position.x + 2 * h, this.transform.position.y + 2 * d);
 
-        left1 = new Vector2(this.transform.position.x - 2 * h, this.transform.position.y - 2 * d);
+        bottomLeftSlot = new Vector2(this.transform.position.x - 2 * h, this.transform.position.y - 2 * d);
 
-        bottom1 = new Vector2(this.transform.position.x + 2 * h, this.transform.position.y - 2 * d);
+        bottomRightSlot = new Vector2(this.transform.position.x + 2 * h, this.transform.position.y - 2 * d);
 
-        // right1 is 2*rad to the left, and a bubble found there fills the left slot. bottom2 is
-        // 2*rad to the right and fills the right slot.
-        right1 = new Vector2(this.transform.position.x - 2 * rad, this.transform.position.y);
+        leftSlot = new Vector2(this.transform.position.x - 2 * rad, this.transform.position.y);
         
-        bottom2 = new Vector2(this.transform.position.x + 2 * rad, this.transform.position.y);
+        rightSlot = new Vector2(this.transform.position.x + 2 * rad, this.transform.position.y);
 
         GameObject[] bubbleList = GameObject.FindGameObjectsWithTag("GridBubble");
 
@@ -185,7 +183,7 @@ public class BubbleMechanics2 : MonoBehaviour
         {
             // A bubble counts as the neighbour for a slot when its centre lies within rad of that
             // slot's point. Only the first matching slot in this chain is taken per bubble.
-            if (Vector2.Distance(bubbleList[i].transform.position, top1) >= 0 && Vector2.Distance(bubbleList[i].transform.position, top1) <= rad)
+            if (Vector2.Distance(bubbleList[i].transform.position, topLeftSlot) >= 0 && Vector2.Distance(bubbleList[i].transform.position, topLeftSlot) <= rad)
             {
                 topLeft = bubbleList[i];
                 BubbleMechanics2 bm1 = topLeft.GetComponent<BubbleMechanics2>();
@@ -201,7 +199,7 @@ public class BubbleMechanics2 : MonoBehaviour
                     }
                 }
             }
-            else if (Vector2.Distance(bubbleList[i].transform.position, top2) >= 0 && Vector2.Distance(bubbleList[i].transform.position, top2) <= rad)
+            else if (Vector2.Distance(bubbleList[i].transform.position, topRightSlot) >= 0 && Vector2.Distance(bubbleList[i].transform.position, topRightSlot) <= rad)
             {
                 topRight = bubbleList[i];
                 BubbleMechanics2 bm1 = topRight.GetComponent<BubbleMechanics2>();
@@ -218,7 +216,7 @@ public class BubbleMechanics2 : MonoBehaviour
                 }
 
             }
-            else if (Vector2.Distance(bubbleList[i].transform.position, left1) >= 0 && Vector2.Distance(bubbleList[i].transform.position, left1) <= rad)
+            else if (Vector2.Distance(bubbleList[i].transform.position, bottomLeftSlot) >= 0 && Vector2.Distance(bubbleList[i].transform.position, bottomLeftSlot) <= rad)
             {
                 bottomLeft = bubbleList[i];
                 BubbleMechanics2 bm1 = bottomLeft.GetComponent<BubbleMechanics2>();
@@ -234,7 +232,7 @@ public class BubbleMechanics2 : MonoBehaviour
                     }
                 }
             }
-            else if (Vector2.Distance(bubbleList[i].transform.position, bottom1) >= 0 && Vector2.Distance(bubbleList[i].transform.position, bottom1) <= rad)
+            else if (Vector2.Distance(bubbleList[i].transform.position, bottomRightSlot) >= 0 && Vector2.Distance(bubbleList[i].transform.position, bottomRightSlot) <= rad)
             {
                 bottomRight = bubbleList[i];
                 BubbleMechanics2 bm1 = bottomRight.GetComponent<BubbleMechanics2>();
@@ -249,7 +247,7 @@ public class BubbleMechanics2 : MonoBehaviour
                     }
                 }
             }
-            else if (Vector2.Distance(bubbleList[i].transform.position, right1) >= 0 && Vector2.Distance(bubbleList[i].transform.position, right1) <= rad)
+            else if (Vector2.Distance(bubbleList[i].transform.position, leftSlot) >= 0 && Vector2.Distance(bubbleList[i].transform.position, leftSlot) <= rad)
             {
                 left = bubbleList[i];
                 BubbleMechanics2 bm1 = left.GetComponent<BubbleMechanics2>();
@@ -266,7 +264,7 @@ public class BubbleMechanics2 : MonoBehaviour
                 }
             }
 
-            else if (Vector2.Distance(bubbleList[i].transform.position, bottom2) >= 0 && Vector2.Distance(bubbleList[i].transform.position, bottom2) <= rad)
+            else if (Vector2.Distance(bubbleList[i].transform.position, rightSlot) >= 0 && Vector2.Distance(bubbleList[i].transform.position, rightSlot) <= rad)
             {
                 right = bubbleList[i];
                 BubbleMechanics2 bm1 = right.GetComponent<BubbleMechanics2>();
