@@ -276,39 +276,31 @@ public class BubbleMechanics : MonoBehaviour {
             if (contactPosition.x < collPosition.x && contactPosition.y < collPosition.y) {
                 //between left and top
                 if (contactPosition.x < (collPosition.x - y)) {
-                    Vector2 newCollPosition = new Vector2 (collPosition.x - 2 * rad, collPosition.y);
-                    transform.position = newCollPosition;
+                    transform.position = new Vector2 (collPosition.x - 2 * rad, collPosition.y);
                 } else {
-                    Vector2 newCollPosition = new Vector2 (collPosition.x - 2 * y, collPosition.y - 2 * x);
-                    transform.position = newCollPosition;
+                    transform.position = new Vector2 (collPosition.x - 2 * y, collPosition.y - 2 * x);
                 }
             }
             else if (contactPosition.x >= collPosition.x && contactPosition.y < collPosition.y) {
                 //between right and top
                 if (contactPosition.x > (collPosition.x + y)) {
-                    Vector2 newCollPosition = new Vector2 (collPosition.x + 2 * rad, collPosition.y);
-                    transform.position = newCollPosition;
+                    transform.position = new Vector2 (collPosition.x + 2 * rad, collPosition.y);
                 } else {
-                    Vector2 newCollPosition = new Vector2 (collPosition.x + 2 * y, collPosition.y - 2 * x);
-                    transform.position = newCollPosition;
+                    transform.position = new Vector2 (collPosition.x + 2 * y, collPosition.y - 2 * x);
                 }
             } else if (contactPosition.x < collPosition.x && contactPosition.y >= collPosition.y) {
                 //between left and bottom
                 if (contactPosition.x < (collPosition.x - y)) {
-                    Vector2 newCollPosition = new Vector2 (collPosition.x - 2 * rad, collPosition.y);
-                    transform.position = newCollPosition;
+                    transform.position = new Vector2 (collPosition.x - 2 * rad, collPosition.y);
                 } else {
-                    Vector2 newCollPosition = new Vector2 (collPosition.x - 2 * y, collPosition.y + 2 * x);
-                    transform.position = newCollPosition;
+                    transform.position = new Vector2 (collPosition.x - 2 * y, collPosition.y + 2 * x);
                 }
             } else if (contactPosition.x >= collPosition.x && contactPosition.y >= collPosition.y) {
                 //between right and bottom
                 if (contactPosition.x > (collPosition.x + y)) {
-                    Vector2 newCollPosition = new Vector2 (collPosition.x + 2 * rad, collPosition.y);
-                    transform.position = newCollPosition;
+                    transform.position = new Vector2 (collPosition.x + 2 * rad, collPosition.y);
                 } else {
-                    Vector2 newCollPosition = new Vector2 (collPosition.x + 2 * y, collPosition.y + 2 * x);
-                    transform.position = newCollPosition;
+                    transform.position = new Vector2 (collPosition.x + 2 * y, collPosition.y + 2 * x);
                 }
             }
             // Neighbours are linked at the snapped position. This is also where a match of three

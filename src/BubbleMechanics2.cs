@@ -367,8 +367,6 @@ public class BubbleMechanics2 : MonoBehaviour
             float d = Mathf.Sin(45) * rad;
             float h = Mathf.Cos(45) * rad;
 
-            Vector2 cLeft1, cLeft2, cRight1, cRight2;
-
             // The quadrant of the contact point relative to the hit centre picks the side. Within
             // it, a contact further out than h from the centre goes to the same-row slot, and a
             // nearer one goes to the diagonal slot above or below.
@@ -376,52 +374,44 @@ public class BubbleMechanics2 : MonoBehaviour
             {
                 if (contact.x < center.x - h)
                 {
-                    cLeft1 = new Vector2(center.x - 2 * rad, center.y);
-                    this.transform.position = cLeft1;
+                    this.transform.position = new Vector2(center.x - 2 * rad, center.y);
                 }
                 else
                 {
-                    cLeft2 = new Vector2(center.x - 2 * h, center.y - 2 * d);
-                    this.transform.position = cLeft2;
+                    this.transform.position = new Vector2(center.x - 2 * h, center.y - 2 * d);
                 }
             }
             else if (contact.x >= center.x && contact.y < center.y)
             {
                 if (contact.x > center.x + h)
                 {
-                    cRight1 = new Vector2(center.x + 2 * rad, center.y);
-                    this.transform.position = cRight1;
+                    this.transform.position = new Vector2(center.x + 2 * rad, center.y);
                 }
                 else
                 {
-                    cRight2 = new Vector2(center.x + 2 * h, center.y - 2 * d);
-                    this.transform.position = cRight2;
+                    this.transform.position = new Vector2(center.x + 2 * h, center.y - 2 * d);
                 }
             }
             else if (contact.x < center.x && contact.y >= center.y)
             {
                 if (contact.x < center.x - h)
                 {
-                    cLeft1 = new Vector2(center.x - 2 * rad, center.y);
-                    this.transform.position = cLeft1;
+                    this.transform.position = new Vector2(center.x - 2 * rad, center.y);
                 }
                 else
                 {
-                    cLeft2 = new Vector2(center.x - 2 * h, center.y + 2 * d);
-                    this.transform.position = cLeft2;
+                    this.transform.position = new Vector2(center.x - 2 * h, center.y + 2 * d);
                 }
             }
             else if (contact.x >= center.x && contact.y >= center.y)
             {
                 if (contact.x > center.x + h)
                 {
-                    cRight1 = new Vector2(center.x + 2 * rad, center.y);
-                    this.transform.position = cRight1;
+                    this.transform.position = new Vector2(center.x + 2 * rad, center.y);
                 }
                 else
                 {
-                    cRight2 = new Vector2(center.x + 2 * h, center.y + 2 * d);
-                    this.transform.position = cRight2;
+                    this.transform.position = new Vector2(center.x + 2 * h, center.y + 2 * d);
                 }
             }
 

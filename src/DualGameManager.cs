@@ -167,8 +167,7 @@ public class DualGameManager : MonoBehaviour
         else
         {
             length = 9;
-            Vector2 vec = new Vector2(initialBubbleSpawn.x, 4.784f);
-            bubblePos = vec;
+            bubblePos = new Vector2(initialBubbleSpawn.x, 4.784f);
             isLastIsOdd = true;
         }
 
@@ -230,8 +229,7 @@ public class DualGameManager : MonoBehaviour
 
 
             
-            Vector2 vec = new Vector2(bubblePos.x + rad * 2.0f, bubblePos.y);
-            bubblePos = vec;
+            bubblePos = new Vector2(bubblePos.x + rad * 2.0f, bubblePos.y);
         }
 
     }
@@ -253,8 +251,7 @@ public class DualGameManager : MonoBehaviour
         else
         {
             length = 9;
-            Vector2 vec = new Vector2(initialBubbleSpawn2.x, 4.784f);
-            bubblePos = vec;
+            bubblePos = new Vector2(initialBubbleSpawn2.x, 4.784f);
             isLastIsOdd2 = true;
         }
 
@@ -314,8 +311,7 @@ public class DualGameManager : MonoBehaviour
 
 
 
-            Vector2 vec = new Vector2(bubblePos.x + rad * 2.0f, bubblePos.y);
-            bubblePos = vec;
+            bubblePos = new Vector2(bubblePos.x + rad * 2.0f, bubblePos.y);
         }
 
     }
@@ -339,8 +335,7 @@ public class DualGameManager : MonoBehaviour
                     bubblePos = initialBubbleSpawn;
                 else
                 {
-                    Vector2 vec = new Vector2(initialBubbleSpawn.x, bubblePos.y - 2 * Mathf.Sin(45) * rad);
-                    bubblePos = vec;
+                    bubblePos = new Vector2(initialBubbleSpawn.x, bubblePos.y - 2 * Mathf.Sin(45) * rad);
                 }
             }
             else
@@ -416,8 +411,7 @@ public class DualGameManager : MonoBehaviour
                 }
 
 
-                Vector2 vec = new Vector2(bubblePos.x + rad * 2.0f, bubblePos.y);
-                bubblePos = vec;
+                bubblePos = new Vector2(bubblePos.x + rad * 2.0f, bubblePos.y);
             }
 
             // Records the width of the bottom row so GenerateNewRow keeps the 9/10 alternation
@@ -452,8 +446,7 @@ public class DualGameManager : MonoBehaviour
                     bubblePos = initialBubbleSpawn2;
                 else
                 {
-                    Vector2 vec = new Vector2(initialBubbleSpawn2.x, bubblePos.y - 2 * Mathf.Sin(45) * rad);
-                    bubblePos = vec;
+                    bubblePos = new Vector2(initialBubbleSpawn2.x, bubblePos.y - 2 * Mathf.Sin(45) * rad);
                 }
             }
             else
@@ -523,8 +516,7 @@ public class DualGameManager : MonoBehaviour
                 }
 
 
-                Vector2 vec = new Vector2(bubblePos.x + rad * 2.0f, bubblePos.y);
-                bubblePos = vec;
+                bubblePos = new Vector2(bubblePos.x + rad * 2.0f, bubblePos.y);
             }
 
             if (i == maxRows - 1)
