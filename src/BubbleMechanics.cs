@@ -123,14 +123,14 @@ public class BubbleMechanics : MonoBehaviour {
     void AssignAdjacentBubbles () {
 
         // Mathf.Sin and Mathf.Cos take radians, so 45.0F is 45 radians. With rad = 0.5 this gives
-        // x ≈ 0.425 and y ≈ 0.263, the offsets used for the four diagonal neighbours.
-        float x = Mathf.Sin (45.0F) * rad;
-        float y = Mathf.Cos (45.0F) * rad;
+        // dy ≈ 0.425 and dx ≈ 0.263, the offsets used for the four diagonal neighbours.
+        float dy = Mathf.Sin (45.0F) * rad;
+        float dx = Mathf.Cos (45.0F) * rad;
 
-        Vector2 topLeftSlot = new Vector2 (transform.position.x - (2 * y), transform.position.y + (2 * x));
-        Vector2 topRightSlot = new Vector2 (transform.position.x + (2 * y), transform.position.y + (2 * x));
-        Vector2 bottomLeftSlot = new Vector2 (transform.position.x - (2 * y), transform.position.y - (2 * x));
-        Vector2 bottomRightSlot = new Vector2 (transform.position.x + (2 * y), transform.position.y - (2 * x));
+        Vector2 topLeftSlot = new Vector2 (transform.position.x - (2 * dx), transform.position.y + (2 * dy));
+        Vector2 topRightSlot = new Vector2 (transform.position.x + (2 * dx), transform.position.y + (2 * dy));
+        Vector2 bottomLeftSlot = new Vector2 (transform.position.x - (2 * dx), transform.position.y - (2 * dy));
+        Vector2 bottomRightSlot = new Vector2 (transform.position.x + (2 * dx), transform.position.y - (2 * dy));
         Vector2 leftSlot = new Vector2 (transform.position.x - (2 * rad), transform.position.y);
         Vector2 rightSlot = new Vector2 (transform.position.x + (2 * rad), transform.position.y);
 
@@ -269,38 +269,38 @@ public class BubbleMechanics : MonoBehaviour {
             Destroy (gameObject.transform.GetComponent<Rigidbody2D> ());
             isStatic = true;
 
-            float x = Mathf.Sin (45.0F) * rad;
-            float y = Mathf.Cos (45.0F) * rad;
+            float dy = Mathf.Sin (45.0F) * rad;
+            float dx = Mathf.Cos (45.0F) * rad;
             // The contact point's quadrant relative to the hit bubble picks the side. Its
-            // horizontal offset beyond y then picks the side slot or the diagonal slot.
+            // horizontal offset beyond dx then picks the side slot or the diagonal slot.
             if (contactPosition.x < collPosition.x && contactPosition.y < collPosition.y) {
                 //between left and top
-                if (contactPosition.x < (collPosition.x - y)) {
+                if (contactPosition.x < (collPosition.x - dx)) {
                     transform.position = new Vector2 (collPosition.x - 2 * rad, collPosition.y);
                 } else {
-                    transform.position = new Vector2 (collPosition.x - 2 * y, collPosition.y - 2 * x);
+                    transform.position = new Vector2 (collPosition.x - 2 * dx, collPosition.y - 2 * dy);
                 }
             }
             else if (contactPosition.x >= collPosition.x && contactPosition.y < collPosition.y) {
                 //between right and top
-                if (contactPosition.x > (collPosition.x + y)) {
+                if (contactPosition.x > (collPosition.x + dx)) {
                     transform.position = new Vector2 (collPosition.x + 2 * rad, collPosition.y);
                 } else {
-                    transform.position = new Vector2 (collPosition.x + 2 * y, collPosition.y - 2 * x);
+                    transform.position = new Vector2 (collPosition.x + 2 * dx, collPosition.y - 2 * dy);
                 }
             } else if (contactPosition.x < collPosition.x && contactPosition.y >= collPosition.y) {
                 //between left and bottom
-                if (contactPosition.x < (collPosition.x - y)) {
+                if (contactPosition.x < (collPosition.x - dx)) {
                     transform.position = new Vector2 (collPosition.x - 2 * rad, collPosition.y);
                 } else {
-                    transform.position = new Vector2 (collPosition.x - 2 * y, collPosition.y + 2 * x);
+                    transform.position = new Vector2 (collPosition.x - 2 * dx, collPosition.y + 2 * dy);
                 }
             } else if (contactPosition.x >= collPosition.x && contactPosition.y >= collPosition.y) {
                 //between right and bottom
-                if (contactPosition.x > (collPosition.x + y)) {
+                if (contactPosition.x > (collPosition.x + dx)) {
                     transform.position = new Vector2 (collPosition.x + 2 * rad, collPosition.y);
                 } else {
-                    transform.position = new Vector2 (collPosition.x + 2 * y, collPosition.y + 2 * x);
+                    transform.position = new Vector2 (collPosition.x + 2 * dx, collPosition.y + 2 * dy);
                 }
             }
             // Neighbours are linked at the snapped position. This is also where a match of three

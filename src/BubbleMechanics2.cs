@@ -159,19 +159,19 @@ public class BubbleMechanics2 : MonoBehaviour
     /// </summary>
     private void AssignAdjacentBubbles()
     {
-        // Mathf.Sin and Mathf.Cos take radians, so with rad = 1, d is about 0.85 and h about 0.53.
-        float d = Mathf.Sin(45) * rad;
-        float h = Mathf.Cos(45) * rad;
+        // Mathf.Sin and Mathf.Cos take radians, so with rad = 1, dy is about 0.85 and dx about 0.53.
+        float dy = Mathf.Sin(45) * rad;
+        float dx = Mathf.Cos(45) * rad;
 
         Vector2 topLeftSlot, topRightSlot, bottomLeftSlot, bottomRightSlot, rightSlot, leftSlot;
 
-        topLeftSlot = new Vector2(this.transform.position.x - 2 * h, this.transform.position.y + 2 * d);
+        topLeftSlot = new Vector2(this.transform.position.x - 2 * dx, this.transform.position.y + 2 * dy);
 
-        topRightSlot = new Vector2(this.transform.position.x + 2 * h, this.transform.position.y + 2 * d);
+        topRightSlot = new Vector2(this.transform.position.x + 2 * dx, this.transform.position.y + 2 * dy);
 
-        bottomLeftSlot = new Vector2(this.transform.position.x - 2 * h, this.transform.position.y - 2 * d);
+        bottomLeftSlot = new Vector2(this.transform.position.x - 2 * dx, this.transform.position.y - 2 * dy);
 
-        bottomRightSlot = new Vector2(this.transform.position.x + 2 * h, this.transform.position.y - 2 * d);
+        bottomRightSlot = new Vector2(this.transform.position.x + 2 * dx, this.transform.position.y - 2 * dy);
 
         leftSlot = new Vector2(this.transform.position.x - 2 * rad, this.transform.position.y);
         
@@ -364,54 +364,54 @@ public class BubbleMechanics2 : MonoBehaviour
             // treats it as part of the grid.
             isStatic = true;
 
-            float d = Mathf.Sin(45) * rad;
-            float h = Mathf.Cos(45) * rad;
+            float dy = Mathf.Sin(45) * rad;
+            float dx = Mathf.Cos(45) * rad;
 
             // The quadrant of the contact point relative to the hit centre picks the side. Within
-            // it, a contact further out than h from the centre goes to the same-row slot, and a
+            // it, a contact further out than dx from the centre goes to the same-row slot, and a
             // nearer one goes to the diagonal slot above or below.
             if (contact.x < center.x && contact.y < center.y)
             {
-                if (contact.x < center.x - h)
+                if (contact.x < center.x - dx)
                 {
                     this.transform.position = new Vector2(center.x - 2 * rad, center.y);
                 }
                 else
                 {
-                    this.transform.position = new Vector2(center.x - 2 * h, center.y - 2 * d);
+                    this.transform.position = new Vector2(center.x - 2 * dx, center.y - 2 * dy);
                 }
             }
             else if (contact.x >= center.x && contact.y < center.y)
             {
-                if (contact.x > center.x + h)
+                if (contact.x > center.x + dx)
                 {
                     this.transform.position = new Vector2(center.x + 2 * rad, center.y);
                 }
                 else
                 {
-                    this.transform.position = new Vector2(center.x + 2 * h, center.y - 2 * d);
+                    this.transform.position = new Vector2(center.x + 2 * dx, center.y - 2 * dy);
                 }
             }
             else if (contact.x < center.x && contact.y >= center.y)
             {
-                if (contact.x < center.x - h)
+                if (contact.x < center.x - dx)
                 {
                     this.transform.position = new Vector2(center.x - 2 * rad, center.y);
                 }
                 else
                 {
-                    this.transform.position = new Vector2(center.x - 2 * h, center.y + 2 * d);
+                    this.transform.position = new Vector2(center.x - 2 * dx, center.y + 2 * dy);
                 }
             }
             else if (contact.x >= center.x && contact.y >= center.y)
             {
-                if (contact.x > center.x + h)
+                if (contact.x > center.x + dx)
                 {
                     this.transform.position = new Vector2(center.x + 2 * rad, center.y);
                 }
                 else
                 {
-                    this.transform.position = new Vector2(center.x + 2 * h, center.y + 2 * d);
+                    this.transform.position = new Vector2(center.x + 2 * dx, center.y + 2 * dy);
                 }
             }
 
