@@ -8,10 +8,10 @@ public class DestroyParticleHandler : MonoBehaviour {
         transform.GetComponent<ParticleSystemRenderer>().sortingOrder = 1;
 
         // The particle object removes itself after 0.9 seconds.
-        Invoke("DestoryParticle", 0.9f);
+        Invoke("DestroyParticle", 0.9f);
 	}
 	
-    void DestoryParticle()
+    void DestroyParticle()
     {
 		Destroy (this.gameObject);
     }
