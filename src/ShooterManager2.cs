@@ -90,12 +90,12 @@ public class ShooterManager2 : MonoBehaviour
     }
 
     /// <summary>
-    /// srcPos is a world point to aim at. Only its direction from the shooter in the scene's plane
+    /// targetPos is a world point to aim at. Only its direction from the shooter in the scene's plane
     /// matters, because its depth is dropped and the vector is normalised.
     /// </summary>
-    public void Shoot(Vector3 srcPos)
+    public void Shoot(Vector3 targetPos)
     {
-        Vector3 direction = srcPos - this.transform.position;
+        Vector3 direction = targetPos - this.transform.position;
         direction.z = 0;
         direction.Normalize();
         Debug.Log(direction);
