@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>Jobs D1 to D10 of the player-against-computer scene, played through the host program.</summary>
+/// <summary>The jobs of the player-against-computer scene, played through the host program.</summary>
 public class DualTests
 {
     static BubbleMechanics2 Mechanics(GameObject bubble)
@@ -22,7 +22,7 @@ public class DualTests
     }
 
     [Fact]
-    public void D1_StartLaysOutTwoGridsAndClosesTheGameOverPanel()
+    public void StartLaysOutTwoGridsAndClosesTheGameOverPanel()
     {
         Scene.Load("dual");
 
@@ -41,7 +41,7 @@ public class DualTests
     }
 
     [Fact]
-    public void D2_ThePlayerShootsTowardThePointer()
+    public void ThePlayerShootsTowardThePointer()
     {
         Scene.Load("dual");
         int loaded = Scene.Shown("PlayerShooter");
@@ -58,7 +58,7 @@ public class DualTests
     }
 
     [Fact]
-    public void D3_TheComputerShootsAtItsOwnGridEveryHalfToOneSecond()
+    public void TheComputerShootsAtItsOwnGridEveryHalfToOneSecond()
     {
         Scene.Load("dual");
         AudioSource shots = Scene.Get<AudioSource>("CpuShooter");
@@ -83,7 +83,7 @@ public class DualTests
     }
 
     [Fact]
-    public void D4_AFiredBubbleSnapsByFourFifthsOfTheRadiusAndAMatchOfThreePops()
+    public void AFiredBubbleSnapsByFourFifthsOfTheRadiusAndAMatchOfThreePops()
     {
         Scene.LoadEmpty("Dual");
         int colour = Scene.Shown("PlayerShooter"), other = (colour + 1) % 6;
@@ -108,7 +108,7 @@ public class DualTests
     }
 
     [Fact]
-    public void D5_BothGridsSink()
+    public void BothGridsSink()
     {
         Scene.Load("dual");
         GameObject player = Side(false)[0], cpu = Side(true)[0];
@@ -121,7 +121,7 @@ public class DualTests
     }
 
     [Fact]
-    public void D6_EachSidesTriggerAddsARowToItsOwnGrid()
+    public void EachSidesTriggerAddsARowToItsOwnGrid()
     {
         Scene.Load("dual");
 
@@ -138,7 +138,7 @@ public class DualTests
     [Theory]
     [InlineData(true, "Winner")]
     [InlineData(false, "Looser")]
-    public void D7_TheSideWhoseGridReachesTheDeadZoneLoses(bool cpuGrid, string picture)
+    public void TheSideWhoseGridReachesTheDeadZoneLoses(bool cpuGrid, string picture)
     {
         Scene.LoadEmpty("Dual");
         Admanager.GameState = 0;
@@ -161,7 +161,7 @@ public class DualTests
     }
 
     [Fact]
-    public void D8_WhilePausedNothingSinksAndTheComputerHoldsFire()
+    public void WhilePausedNothingSinksAndTheComputerHoldsFire()
     {
         Scene.Load("dual");
         AudioSource cpuShots = Scene.Get<AudioSource>("CpuShooter");
@@ -186,7 +186,7 @@ public class DualTests
     }
 
     [Fact]
-    public void D9_RestartReloadsTheSceneUnpaused()
+    public void RestartReloadsTheSceneUnpaused()
     {
         Scene.Load("dual");
         DualGameManager before = Manager();
@@ -203,7 +203,7 @@ public class DualTests
     }
 
     [Fact]
-    public void D10_ExitAndMenuGoBackToTheMainMenu()
+    public void ExitAndMenuGoBackToTheMainMenu()
     {
         Scene.Load("dual");
         Scene.Do("exit");

@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Jobs S1 to S9 of the single-player scene, played through the host program.</summary>
+/// <summary>The jobs of the single-player scene, played through the host program.</summary>
 public class SinglePlayerTests
 {
     const float RowHeight = 0.8509035f;
@@ -18,7 +18,7 @@ public class SinglePlayerTests
     }
 
     [Fact]
-    public void S1_StartLaysOutAGridOfLinkedAndGroupedBubbles()
+    public void StartLaysOutAGridOfLinkedAndGroupedBubbles()
     {
         Scene.Load("single");
 
@@ -50,7 +50,7 @@ public class SinglePlayerTests
     }
 
     [Fact]
-    public void S2_ShootFiresTheLoadedBubbleTowardThePointer()
+    public void ShootFiresTheLoadedBubbleTowardThePointer()
     {
         Scene.Load("single");
         int loaded = Scene.Shown("Shooter"), next = Scene.Shown("NextBall");
@@ -74,7 +74,7 @@ public class SinglePlayerTests
     }
 
     [Fact]
-    public void S3_AFiredBubbleSnapsIntoTheSlotBesideTheBubbleItHits()
+    public void AFiredBubbleSnapsIntoTheSlotBesideTheBubbleItHits()
     {
         Scene.Load("single");
         GameObject target = Scene.Grid().OrderBy(b => b.transform.position.y).ThenBy(b => System.Math.Abs(b.transform.position.x)).First();
@@ -96,7 +96,7 @@ public class SinglePlayerTests
     }
 
     [Fact]
-    public void S4_AMatchOfThreePopsAndABubbleLeftWithoutLinksFalls()
+    public void AMatchOfThreePopsAndABubbleLeftWithoutLinksFalls()
     {
         Scene.LoadEmpty("SinglePlayer");
         int colour = Scene.Shown("Shooter"), other = (colour + 1) % 6;
@@ -119,7 +119,7 @@ public class SinglePlayerTests
     }
 
     [Fact]
-    public void S5_TheGridSinksAtAConstantRate()
+    public void TheGridSinksAtAConstantRate()
     {
         Scene.Load("single");
         GameObject bubble = Scene.Grid()[0];
@@ -131,7 +131,7 @@ public class SinglePlayerTests
     }
 
     [Fact]
-    public void S6_NewRowsComeAsTheGridSinksIntoTheTrigger()
+    public void NewRowsComeAsTheGridSinksIntoTheTrigger()
     {
         Scene.Load("single");
 
@@ -148,7 +148,7 @@ public class SinglePlayerTests
     }
 
     [Fact]
-    public void S7_AGridBubbleInTheDeadZoneEndsTheGame()
+    public void AGridBubbleInTheDeadZoneEndsTheGame()
     {
         Scene.Load("single");
         Admanager.GameState = 0;
@@ -168,7 +168,7 @@ public class SinglePlayerTests
     }
 
     [Fact]
-    public void S7_ABubbleInFlightIsIgnoredByTheDeadZone()
+    public void ABubbleInFlightIsIgnoredByTheDeadZone()
     {
         Scene.Load("single");
         Input.mousePosition = new Vector3(0, 0, 0);
@@ -182,7 +182,7 @@ public class SinglePlayerTests
     }
 
     [Fact]
-    public void S8_PauseStopsTheSinkingAndResumeStartsIt()
+    public void PauseStopsTheSinkingAndResumeStartsIt()
     {
         Scene.Load("single");
         GameManager manager = Scene.Get<GameManager>("GameManager");
@@ -204,7 +204,7 @@ public class SinglePlayerTests
     }
 
     [Fact]
-    public void S9_ADestroyEffectDrawsInFrontAndRemovesItself()
+    public void ADestroyEffectDrawsInFrontAndRemovesItself()
     {
         Scene.Load("single");
         Scene.Get<GameManager>("GameManager").InstantiateParticle(new Vector2(1, 1));
