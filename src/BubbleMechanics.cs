@@ -204,11 +204,9 @@ public class BubbleMechanics : MonoBehaviour {
                     // since it may not have started yet. Its full group list is copied either way.
                     if (isStatic && !isShooted) {
                         sameAdjcent.Add (right);
-                        sameAdjcent.AddRange (tm.sameAdjcent);
-                    } else {
-                        foreach (GameObject go in tm.sameAdjcent) {
-                            sameAdjcent.Add (go);
-                        }
+                    }
+                    foreach (GameObject go in tm.sameAdjcent) {
+                        sameAdjcent.Add (go);
                     }
                 }
             }

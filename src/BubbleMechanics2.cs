@@ -279,14 +279,10 @@ public class BubbleMechanics2 : MonoBehaviour
                     if (isStatic && !isShooted)
                     {
                         sameAdjcent.Add(right);
-                        sameAdjcent.AddRange(bm1.sameAdjcent);
                     }
-                    else
+                    foreach (GameObject go in bm1.sameAdjcent)
                     {
-                        foreach (GameObject go in bm1.sameAdjcent)
-                        {
-                            sameAdjcent.Add(go);
-                        }
+                        sameAdjcent.Add(go);
                     }
                 }
             }
